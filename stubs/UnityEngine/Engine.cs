@@ -125,6 +125,22 @@ namespace UnityEngine
         }
 
         /// <summary>
+        /// Searches this object first, then its children depth first.
+        /// </summary>
+        public T GetComponentInChildren<T>()
+        {
+            T found = GetComponent<T>();
+            foreach (Transform child in transform.children)
+            {
+                if (found == null)
+                {
+                    found = child.gameObject.GetComponentInChildren<T>();
+                }
+            }
+            return found;
+        }
+
+        /// <summary>
         /// The first active object at that path: "A/B" is an object B whose parent is A.
         /// </summary>
         public static GameObject Find(string name)
@@ -191,15 +207,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            T found = GetComponent<T>();
-            foreach (Transform child in transform.children)
-            {
-                if (found == null)
-                {
-                    found = child.GetComponentInChildren<T>();
-                }
-            }
-            return found;
+            return gameObject.GetComponentInChildren<T>();
         }
     }
 
