@@ -582,6 +582,7 @@ public class GameManager : MonoBehaviour
                 break;
             }
         }
+        UpdateScore();
         // If no name matched, scrname is left as the last level's name.
         var sprite = progress.GetComponent<Progress>().GetSprite(scrname);
         achievementSprite.GetComponent<Image>().sprite = sprite;
