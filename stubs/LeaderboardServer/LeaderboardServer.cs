@@ -41,9 +41,9 @@ public static class LeaderboardServer
                 {
                     context = listener.GetContext();
                 }
-                catch (Exception) when (!listener.IsListening)
+                catch (Exception)
                 {
-                    return;
+                    return;         // stopped or closed
                 }
                 Answer(context, records);
             }
