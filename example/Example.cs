@@ -6,7 +6,6 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 public static class Example
 {
@@ -128,7 +127,7 @@ public static class Example
         {
             case "press":
                 // A button calls a public method of an active component.
-                var target = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b.enabled && b.GetType().GetMethod(argument) != null);
+                var target = Host.Active<MonoBehaviour>().FirstOrDefault(b => b.enabled && b.GetType().GetMethod(argument) != null);
                 if (target == null)
                 {
                     Console.WriteLine("No button calls " + argument);
@@ -170,7 +169,7 @@ public static class Example
     /// </summary>
     static void Print()
     {
-        foreach (Component shown in Object.FindObjectsOfType<Component>())
+        foreach (Component shown in Host.Active<Component>())
         {
             string seen = shown switch
             {

@@ -29,14 +29,6 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target)
         {
         }
-
-        /// <summary>
-        /// The components of type T on every active object, in the order the objects were made.
-        /// </summary>
-        public static T[] FindObjectsOfType<T>() where T : Object
-        {
-            return GameObject.all.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToArray();
-        }
     }
 
     public class GameObject : Object
@@ -376,7 +368,7 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// The host's side, not Unity API: runs frames as the engine does, and unloads the scene.
+    /// The host's side, not Unity API: runs frames as the engine does, lists what is active, and unloads the scene.
     /// </summary>
     public static class Host
     {
@@ -427,9 +419,17 @@ namespace UnityEngine
             coroutines.Clear();
         }
 
+        /// <summary>
+        /// The components of type T on every active object, in the order the objects were made.
+        /// </summary>
+        public static T[] Active<T>()
+        {
+            return GameObject.all.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToArray();
+        }
+
         private static List<Behaviour> Running()
         {
-            return Object.FindObjectsOfType<Behaviour>().Where(Runs).ToList();
+            return Active<Behaviour>().Where(Runs).ToList();
         }
 
         private static bool Runs(Behaviour behaviour)

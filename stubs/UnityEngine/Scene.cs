@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public static Camera main
         {
-            get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); }
+            get { return Host.Active<Camera>().FirstOrDefault(c => c.enabled && c.tag == "MainCamera"); }
         }
 
         private float halfWidth
