@@ -560,14 +560,13 @@ public class GameManager : MonoBehaviour
             scrname = collectibleLevels[i]["name"] as string;
             int? ach = collectibleLevels[i]["achieved"] as int?;
             int? needs = collectibleLevels[i]["required"] as int?;
-            // Adds the score of every level up to and including the matched one. Catching Milk
-            // adds 5 + 10 + 15 = 30; an unmatched name adds all seven, which is 140.
-            score += (int)collectibleLevels[i]["score"];
 
             //check achievements
             
             if (scrname == collectible)
             {        //Initially dictionary is arranged in a list of collectibles. Once we find name == collectible, we have found which collectible we have caught.
+                // Adds the caught level's own score; an unmatched name adds nothing.
+                score += (int)collectibleLevels[i]["score"];
 
                 // ach is an int?, so ach + 1 is stored back as a boxed int.
                 collectibleLevels[i]["achieved"] = (ach + 1);

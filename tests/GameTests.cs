@@ -112,12 +112,12 @@ public class GameTests : IDisposable
         Assert.Equal("Cookie", game.achievementSprite.GetComponent<Image>().sprite.name);
         Assert.Equal("Teddy", RewardCollectible.currentSprite.name);
 
-        // A Teddy adds the Cookie's 5 and its own 10; a name that matches no level adds all seven, 140.
+        // A Teddy adds its own 10 alone; a name that matches no level adds nothing.
         Run("catch");
-        Assert.Equal(35, game.score);
+        Assert.Equal(30, game.score);
         Assert.Equal(1, GameManager.collectibleLevels[1]["achieved"]);
         game.AddCollectible("Nothing", "Collectible");
-        Assert.Equal(175, game.score);
+        Assert.Equal(30, game.score);
     }
 
     [Fact]
@@ -198,9 +198,9 @@ public class GameTests : IDisposable
         Assert.False(scoreText.enabled);
         JsonArray records = JsonNode.Parse(await client.GetStringAsync(url))["records"].AsArray();
         JsonNode fields = Assert.Single(records)["fields"];
-        // 4 Cookies at 5 and 2 Teddies at 15; 6 caught is a Teddy by SetAndGetName's mapping.
-        Assert.Equal(("Ann", 50, "Teddy"), ((string)fields["Name"], (int)fields["Score"], (string)fields["Snack"]));
-        Assert.Equal((50, "Teddy", "Ann"), (PlayerPrefs.GetInt("LeaderboardScore"), PlayerPrefs.GetString("LeaderboardSnack"), PlayerPrefs.GetString("username")));
+        // 4 Cookies at 5 and 2 Teddies at 10; 6 caught is a Teddy by SetAndGetName's mapping.
+        Assert.Equal(("Ann", 40, "Teddy"), ((string)fields["Name"], (int)fields["Score"], (string)fields["Snack"]));
+        Assert.Equal((40, "Teddy", "Ann"), (PlayerPrefs.GetInt("LeaderboardScore"), PlayerPrefs.GetString("LeaderboardSnack"), PlayerPrefs.GetString("username")));
 
         Run("press ExitSubmitScore");
         Assert.True(scoreText.enabled && game.gameOverPage.activeSelf);
