@@ -32,6 +32,7 @@ public static class Example
     /// <summary>
     /// Makes the scene as the editor would have it, the start page showing and the other pages hidden, and runs its
     /// first frame. LEADERBOARD_URL points both leaderboards at the web API; by default, the replacement on this machine.
+    /// LEADERBOARD_KEY is the apiKey that a score is posted with.
     /// </summary>
     public static void Build()
     {
@@ -211,6 +212,7 @@ public static class Example
         var board = page.AddComponent<Leaderboard>();
         board.callAPI = callAPI;
         board.apiURL = board.apiPostURL = url;
+        board.apiKey = Environment.GetEnvironmentVariable("LEADERBOARD_KEY");
         board.progress = game.progress.GetComponent<Progress>();
         board.rewardCollectible = collectible;
         return board;

@@ -284,7 +284,7 @@ public class Leaderboard : MonoBehaviour
         uwr.uploadHandler = (UploadHandler)new UploadHandlerRaw(jsonToSend);
         uwr.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
         uwr.SetRequestHeader("Content-Type", "application/json");
-        uwr.SetRequestHeader("Authorization", "Bearer YOUR_API_KEY");
+        uwr.SetRequestHeader("Authorization", "Bearer " + apiKey);
 
         yield return uwr.SendWebRequest();
         if (uwr.isNetworkError)

@@ -17,7 +17,7 @@ using Xunit;
 /// </summary>
 public class GameTests : IDisposable
 {
-    static readonly HttpClient client = new HttpClient();
+    static readonly HttpClient client = new HttpClient { DefaultRequestHeaders = { { "Authorization", "Bearer key" } } };
     readonly HttpListener server;
     readonly string url;
     readonly GameManager game;
@@ -28,9 +28,10 @@ public class GameTests : IDisposable
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
-        server = LeaderboardServer.Start("127.0.0.1", port);
+        server = LeaderboardServer.Start("127.0.0.1", port, "key");
         url = "http://127.0.0.1:" + port + "/";
         Environment.SetEnvironmentVariable("LEADERBOARD_URL", url);
+        Environment.SetEnvironmentVariable("LEADERBOARD_KEY", "key");
 
         Host.Unload();
         GameManager.Instance = null;

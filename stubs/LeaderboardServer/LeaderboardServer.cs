@@ -1,7 +1,8 @@
 // A small working replacement for the hosted table behind Leaderboard's apiURL and apiPostURL, which can't be had
 // here. It listens on the loopback address and port given on its command line and keeps its records in memory for
 // as long as it runs. GET answers {"records":[{"id":…,"fields":{…}}, …]}, highest Score first; POST of
-// {"fields":{…}} stores a new record under an id of its own and answers with it. The Authorization header is ignored.
+// {"fields":{…}} stores a new record under an id of its own and answers with it. Given a key, it refuses with 401 a
+// POST whose Authorization header is not "Bearer KEY", as the hosted table does; the game's GET sends no key.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,11 +15,11 @@ using System.Threading;
 public static class LeaderboardServer
 {
     /// <summary>
-    /// Usage: LeaderboardServer ADDRESS PORT, e.g. 127.0.0.1 5080.
+    /// Usage: LeaderboardServer ADDRESS PORT [KEY], e.g. 127.0.0.1 5080.
     /// </summary>
     public static void Main(string[] args)
     {
-        Start(args[0], int.Parse(args[1]));
+        Start(args[0], int.Parse(args[1]), args.Length > 2 ? args[2] : null);
         Console.WriteLine("Leaderboard replacement listening on http://" + args[0] + ":" + args[1] + "/");
         Thread.Sleep(Timeout.Infinite);
     }
@@ -26,7 +27,7 @@ public static class LeaderboardServer
     /// <summary>
     /// Answers on a thread of its own until the listener is stopped.
     /// </summary>
-    public static HttpListener Start(string address, int port)
+    public static HttpListener Start(string address, int port, string key = null)
     {
         var listener = new HttpListener();
         listener.Prefixes.Add("http://" + address + ":" + port + "/");
@@ -45,16 +46,21 @@ public static class LeaderboardServer
                 {
                     return;         // stopped or closed
                 }
-                Answer(context, records);
+                Answer(context, records, key);
             }
         }) { IsBackground = true }.Start();
         return listener;
     }
 
-    private static void Answer(HttpListenerContext context, List<JsonNode> records)
+    private static void Answer(HttpListenerContext context, List<JsonNode> records, string key)
     {
         JsonNode answer;
-        if (context.Request.HttpMethod == "POST")
+        if (context.Request.HttpMethod == "POST" && key != null && context.Request.Headers["Authorization"] != "Bearer " + key)
+        {
+            context.Response.StatusCode = 401;
+            answer = new JsonObject { ["error"] = "AUTHENTICATION_REQUIRED" };
+        }
+        else if (context.Request.HttpMethod == "POST")
         {
             JsonNode posted = JsonNode.Parse(new StreamReader(context.Request.InputStream).ReadToEnd());
             answer = new JsonObject { ["id"] = "rec" + (records.Count + 1), ["fields"] = posted["fields"]?.DeepClone() };
