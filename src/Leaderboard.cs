@@ -162,9 +162,9 @@ public class Leaderboard : MonoBehaviour
             string[] pages = uri.Split('/');
             int page = pages.Length - 1;
 
-            // Only transport failures take this branch; HTTP error responses fall through to
-            // parsing.
-            if (webRequest.isNetworkError)
+            // Transport failures and HTTP error responses take this branch; only an answer is
+            // parsed.
+            if (webRequest.isNetworkError || webRequest.isHttpError)
             {
                 Debug.Log(pages[page] + ": Error: " + webRequest.error);
             }
@@ -287,7 +287,7 @@ public class Leaderboard : MonoBehaviour
         uwr.SetRequestHeader("Authorization", "Bearer " + apiKey);
 
         yield return uwr.SendWebRequest();
-        if (uwr.isNetworkError)
+        if (uwr.isNetworkError || uwr.isHttpError)
         {
             Debug.Log("Error While Sending: " + uwr.error);
             successMessage.text = "Whoops! An error, try again!";

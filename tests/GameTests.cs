@@ -194,7 +194,14 @@ public class GameTests : IDisposable
         Assert.Equal("Please enter your name!", Shown("SubmitScorePage/SuccessMessage"));
 
         Text scoreText = GameObject.Find("SubmitScorePage/ScoreText").GetComponent<Text>();
-        Run("type Ann", "press SetAndGetName", "wait 0.1", "press SetAndGetName", "wait 0.1");
+        // A post that the server refuses shows the error and can be made again.
+        Leaderboard submit = game.enterYourScore.GetComponent<Leaderboard>();
+        submit.apiKey = "wrong";
+        Run("type Ann", "press SetAndGetName", "wait 0.1");
+        Assert.Equal("Whoops! An error, try again!", Shown("SubmitScorePage/SuccessMessage"));
+        Assert.True(scoreText.enabled);
+        submit.apiKey = "key";
+        Run("press SetAndGetName", "wait 0.1", "press SetAndGetName", "wait 0.1");
         Assert.Equal("Hell yeah! All set.", Shown("SubmitScorePage/SuccessMessage"));
         Assert.False(scoreText.enabled);
         JsonArray records = JsonNode.Parse(await client.GetStringAsync(url))["records"].AsArray();

@@ -18,9 +18,10 @@ namespace UnityEngine.Networking
         public DownloadHandler downloadHandler;
 
         /// <summary>
-        /// True only when no answer came back; an HTTP error status sets error alone.
+        /// True only when no answer came back; an HTTP error status sets isHttpError and error instead.
         /// </summary>
         public bool isNetworkError { get; private set; }
+        public bool isHttpError { get; private set; }
         public string error { get; private set; }
 
         public UnityWebRequest(string url, string method)
@@ -60,8 +61,9 @@ namespace UnityEngine.Networking
             {
                 using (HttpResponseMessage response = client.Send(request))
                 {
-                    if (!response.IsSuccessStatusCode)
+                    if ((int)response.StatusCode >= 400)
                     {
+                        isHttpError = true;
                         error = "HTTP/1.1 " + (int)response.StatusCode + " " + response.ReasonPhrase;
                     }
                     if (downloadHandler != null)
