@@ -79,7 +79,7 @@ public class Leaderboard : MonoBehaviour
 
             if (currentLevel > category)//if player is farther than
             {
-                int? thisReq = collectibleInfo[i]["required"] as int?;
+                int? thisReq = collectibleInfo[Math.Min(i + 1, collectibleInfo.Count - 1)]["required"] as int?;
                 category += thisReq.Value;
 
             }
@@ -279,7 +279,7 @@ public class Leaderboard : MonoBehaviour
 
     IEnumerator PostCrt(string jsonStringTrial)
     {
-        UnityWebRequest uwr = new UnityWebRequest(apiPostURL, "POST");
+        using UnityWebRequest uwr = new UnityWebRequest(apiPostURL, "POST");
         byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(jsonStringTrial);
         uwr.uploadHandler = (UploadHandler)new UploadHandlerRaw(jsonToSend);
         uwr.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();

@@ -45,10 +45,10 @@ public class OscillatingPlatform : MonoBehaviour
     void Update()
     {
         transitionTimer += Time.deltaTime;
-        if (prefab.transform.position.x < -borders.x + halfBounce || prefab.transform.position.x > borders.x - halfBounce)
+        if ((goingLeft && prefab.transform.position.x < -borders.x + halfBounce) || (!goingLeft && prefab.transform.position.x > borders.x - halfBounce))
         {
-            // While the platform is still past the edge, this stops it flipping every frame;
-            // necessaryTime is the minimum number of seconds between flips.
+            // Turns only while heading toward the edge it is past; necessaryTime is the minimum
+            // number of seconds between these turns.
             if (transitionTimer > necessaryTime)
             {
                 goingLeft = !goingLeft;
