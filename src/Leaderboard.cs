@@ -29,7 +29,7 @@ public class Leaderboard : MonoBehaviour
     public Text scoreText;
     public InputField name; //this will be used when a user enters their name 
     private string userIdentifier;
-    private PlayerInfo P;
+    private PlayerInfo playerInfo;
 
     void Start()
     {
@@ -41,8 +41,6 @@ public class Leaderboard : MonoBehaviour
             UnityEngine.PlayerPrefs.SetString("ninjaBabyID", randomHash());
 
         }
-        string username = UnityEngine.PlayerPrefs.GetString("username");
-
         game = GameManager.Instance;
         // Fetches on start only when callAPI is set; RefreshData always fetches.
         if (callAPI)
@@ -106,8 +104,7 @@ public class Leaderboard : MonoBehaviour
                     UnityEngine.PlayerPrefs.SetString("LeaderboardSnack", tr_snack);
                 }
             }
-            var tr_username = name.text;
-            UnityEngine.PlayerPrefs.SetString("username", tr_username);
+            UnityEngine.PlayerPrefs.SetString("username", name.text);
             var tr_userid = UnityEngine.PlayerPrefs.GetString("ninjaBabyID");
             if (tr_userid == "" || tr_userid == null)
             {
@@ -116,21 +113,21 @@ public class Leaderboard : MonoBehaviour
                 tr_userid = UnityEngine.PlayerPrefs.GetString("ninjaBabyID");
             }
             //convert local variables to Serializable class
-            SendableFields go = new SendableFields();
-            SendableField lt = new SendableField();
-            lt.Name = name.text;
-            lt.Score = game.score;
-            lt.UserID = tr_userid;
-            lt.Snack = tr_snack;
+            SendableFields sendableFields = new SendableFields();
+            SendableField sendableField = new SendableField();
+            sendableField.Name = name.text;
+            sendableField.Score = game.score;
+            sendableField.UserID = tr_userid;
+            sendableField.Snack = tr_snack;
             //add useful data
-            lt.Version = Application.version;
-            lt.Build = Application.buildGUID;
-            lt.Platform = Application.platform.ToString();
-            lt.Genuine = (Application.genuine.ToString() + " " + Application.genuineCheckAvailable.ToString()).ToString();
-            go.fields = lt;
-            string jsonStringTrial = JsonUtility.ToJson(go);
+            sendableField.Version = Application.version;
+            sendableField.Build = Application.buildGUID;
+            sendableField.Platform = Application.platform.ToString();
+            sendableField.Genuine = (Application.genuine.ToString() + " " + Application.genuineCheckAvailable.ToString()).ToString();
+            sendableFields.fields = sendableField;
+            string jsonString = JsonUtility.ToJson(sendableFields);
 
-            StartCoroutine(PostCrt(jsonStringTrial));
+            StartCoroutine(PostCrt(jsonString));
         }
 
     }
@@ -170,11 +167,9 @@ public class Leaderboard : MonoBehaviour
             }
             else
             {
-                string s = webRequest.downloadHandler.text;
-
                 // Expects {"records":[{"id":…,"fields":{…}}],…}, matching the nested Serializable
                 // classes by name.
-                P = JsonUtility.FromJson<PlayerInfo>(s);
+                playerInfo = JsonUtility.FromJson<PlayerInfo>(webRequest.downloadHandler.text);
 
                 RenderData();
             }
@@ -235,7 +230,7 @@ public class Leaderboard : MonoBehaviour
     private void RenderData()
     {
 
-        List<Record> recordList = P.records;
+        List<Record> recordList = playerInfo.records;
 
         // At most ten rows; rank 1–10 must match scene objects "Score/n", "Name/n" and "Snack/n".
         for (var i = 0; i < 10 && i < recordList.Count; i++)
@@ -245,8 +240,6 @@ public class Leaderboard : MonoBehaviour
             {
                 if (recordList[i].fields.Name != null)
                 {
-
-                    var term = recordList[i].fields.Score;
 
                     int rank = i + 1;
 
@@ -277,12 +270,12 @@ public class Leaderboard : MonoBehaviour
         }
     }
 
-    IEnumerator PostCrt(string jsonStringTrial)
+    IEnumerator PostCrt(string jsonString)
     {
         using UnityWebRequest uwr = new UnityWebRequest(apiPostURL, "POST");
-        byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(jsonStringTrial);
-        uwr.uploadHandler = (UploadHandler)new UploadHandlerRaw(jsonToSend);
-        uwr.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        byte[] jsonToSend = new System.Text.UTF8Encoding().GetBytes(jsonString);
+        uwr.uploadHandler = new UploadHandlerRaw(jsonToSend);
+        uwr.downloadHandler = new DownloadHandlerBuffer();
         uwr.SetRequestHeader("Content-Type", "application/json");
         uwr.SetRequestHeader("Authorization", "Bearer " + apiKey);
 
