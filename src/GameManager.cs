@@ -144,7 +144,7 @@ public class GameManager : MonoBehaviour
     {
 
         // Gets the animator through the Baby component's animator field.
-        animator = baby.GetComponent<Baby>().animator;
+        animator = baby.animator;
 
 
         //Store collectible variables in a Dictionary
@@ -242,7 +242,7 @@ public class GameManager : MonoBehaviour
         cameFromMenu = true;
 
         //Reset Baby position to fix initial display bug
-        baby.transform.position = new Vector3(0, 0.85f, 0);
+        baby.transform.position = startingPos;
 
     }
 
@@ -253,10 +253,9 @@ public class GameManager : MonoBehaviour
 
     void BrickOffscreen(int points)
     {
-        int earnedpoints = points;
         // Points come from BricksParallaxer.BrickOffscreen and are added only to the running
         // score.
-        score = score + earnedpoints;
+        score = score + points;
         UpdateScore();
     }
 
@@ -372,7 +371,7 @@ public class GameManager : MonoBehaviour
 
             case PageState.Start:
                 cameFromMenu = true;
-                baby.transform.position = new Vector3(0, 0.85f, 0);
+                baby.transform.position = startingPos;
                 startPage.SetActive(true);
                 gameOverPage.SetActive(false);
                 countdownPage.SetActive(false);
@@ -446,9 +445,8 @@ public class GameManager : MonoBehaviour
                 animator.SetBool("isDead", false);
                 startPage.SetActive(false);
                 gameOverPage.SetActive(false);
-                var worldcoordEnterScore = startingPos;
                 AchievementsBar.SetActive(false);
-                baby.transform.position = worldcoordEnterScore;
+                baby.transform.position = startingPos;
                 AchievementsBar.SetActive(false);
                 countdownPage.SetActive(false);
                 leaderboardPage.SetActive(false);
@@ -553,17 +551,17 @@ public class GameManager : MonoBehaviour
 
     public void AddCollectible(string collectible, string tag)
     {
-        string scrname = "Cookie";
+        string levelName = "Cookie";
 
         for (var i = 0; i < collectibleLevels.Count; i++)
         {
-            scrname = collectibleLevels[i]["name"] as string;
+            levelName = collectibleLevels[i]["name"] as string;
             int? ach = collectibleLevels[i]["achieved"] as int?;
             int? needs = collectibleLevels[i]["required"] as int?;
 
             //check achievements
             
-            if (scrname == collectible)
+            if (levelName == collectible)
             {        //Initially dictionary is arranged in a list of collectibles. Once we find name == collectible, we have found which collectible we have caught.
                 // Adds the caught level's own score; an unmatched name adds nothing.
                 score += (int)collectibleLevels[i]["score"];
@@ -582,8 +580,8 @@ public class GameManager : MonoBehaviour
             }
         }
         UpdateScore();
-        // If no name matched, scrname is left as the last level's name.
-        var sprite = progress.GetComponent<Progress>().GetSprite(scrname);
+        // If no name matched, levelName is left as the last level's name.
+        var sprite = progress.GetComponent<Progress>().GetSprite(levelName);
         achievementSprite.GetComponent<Image>().sprite = sprite;
         achievementSprite.GetComponent<Image>().color = new Color(1, 1, 1, 1);
         if (DisplayCollectible != null)
