@@ -18,7 +18,7 @@ public class OscillatingPlatform : MonoBehaviour
     private float leftEdge;
     private float rightEdge;
     private Vector3 screenPos;
-    private float halfBounce;
+    private float halfWidth;
     private Vector3 borders; // To work out upper and lower bounds of platform
     private float transitionTimer;
     public float necessaryTime;
@@ -34,9 +34,8 @@ public class OscillatingPlatform : MonoBehaviour
         // Computed once; the edge test uses ±borders.x, so it treats the view as centred on world
         // x = 0.
         borders = Camera.main.ScreenToWorldPoint(new Vector3(Screen.width, Screen.height, 0));
-        Vector3 bounce = rend.bounds.size;
         // Half the width, so the platform turns when its edge reaches the border, not its centre.
-        halfBounce = bounce.x / 2;
+        halfWidth = rend.bounds.size.x / 2;
 
 
     }
@@ -45,7 +44,7 @@ public class OscillatingPlatform : MonoBehaviour
     void Update()
     {
         transitionTimer += Time.deltaTime;
-        if ((goingLeft && prefab.transform.position.x < -borders.x + halfBounce) || (!goingLeft && prefab.transform.position.x > borders.x - halfBounce))
+        if ((goingLeft && prefab.transform.position.x < -borders.x + halfWidth) || (!goingLeft && prefab.transform.position.x > borders.x - halfWidth))
         {
             // Turns only while heading toward the edge it is past; necessaryTime is the minimum
             // number of seconds between these turns.
